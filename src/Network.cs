@@ -129,10 +129,11 @@ public class Network : MonoBehaviour
 
     void OnApplicationQuit()
     {
-        receiveThread.Abort();
-        // Tells the bridge this player is leaving.
+        // Tells the bridge this player is leaving, before the receive thread's abort closes the
+        // socket.
         byte[] sentBytes = System.Text.Encoding.UTF8.GetBytes("CLOSE");
         client.Send(sentBytes);
+        receiveThread.Abort();
         client.Close();
     }
 }

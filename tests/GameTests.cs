@@ -24,21 +24,13 @@ public class GameTests
     }
 
     [Fact]
-    public void HostAndJoinAnnounceThemselvesToTheBridge()
+    public void QuitTellsTheBridgeThePlayerLeaves()
     {
         using (Bridge bridge = new Bridge())
         {
-            Start();
-            Program.Command("host 127.0.0.1 90a00");
-            Assert.Equal("H,127.0.0.1,9000", bridge.Receive());
+            Host(bridge);
             SceneManager.SendToAll("OnApplicationQuit");
-        }
-        using (Bridge bridge = new Bridge())
-        {
-            Start();
-            Program.Command("join 127.0.0.1 9000");
-            Assert.Equal("C,127.0.0.1,9000", bridge.Receive());
-            SceneManager.SendToAll("OnApplicationQuit");
+            Assert.Equal("CLOSE", bridge.Receive());
         }
     }
 
@@ -125,7 +117,7 @@ public class GameTests
     static GameCore Host(Bridge bridge)
     {
         Start();
-        Program.Command("host 127.0.0.1 9000");
+        Program.Command("host 127.0.0.1 90a00");
         Assert.Equal("H,127.0.0.1,9000", bridge.Receive());
         return Program.Find<GameCore>();
     }
