@@ -154,13 +154,13 @@ public class GameCore : MonoBehaviour
         // Cells sit 6.5 units apart around the origin: world x -6.5 gives 0 and 6.5 gives 2; world
         // y 6.5 gives 0 and -6.5 gives 2.
         string data = network.handleInputData.EncodeData(player, (int)((place.transform.position.x + 6.5) / 6.5), (int)(Mathf.Abs(place.transform.position.y - 6.5f) / 6.5f));
+        // Reset before sending: an earlier ack is not taken for this move, and a quick one is kept.
+        ackStatus = -1;
         network.SendData(data);
 
         lastPlace = place;
         place.value = player;
 
-        // Reset before waiting, so an earlier ack is not taken for this move.
-        ackStatus = -1;
         waitForAck = true;
 
     }

@@ -12,6 +12,7 @@ public class Network : MonoBehaviour
     public GameCore gameCore;
     public Config config;
     Socket client;
+    readonly object clientLock = new object();
     Thread receiveThread;
 
     IPAddress ipAddress;
@@ -50,14 +51,17 @@ public class Network : MonoBehaviour
 
             try
             {
-                if (!client.Connected)
+                lock (clientLock)
                 {
-                    client = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                    client.Connect(remoteEP);
-                    // On each connect it announces the role (H for host, C for client) with the
-                    // peer's IP and port.
-                    string str = config.playerId == 1 ? "H" : "C";
-                    SendData(string.Format("{0},{1},{2}", str, config.IP, config.port));
+                    if (!client.Connected)
+                    {
+                        client = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                        client.Connect(remoteEP);
+                        // On each connect it announces the role (H for host, C for client) with the
+                        // peer's IP and port.
+                        string str = config.playerId == 1 ? "H" : "C";
+                        SendData(string.Format("{0},{1},{2}", str, config.IP, config.port));
+                    }
                 }
 
                 // Each Receive is treated as one whole message of up to 1024 bytes; TrimEnd strips
@@ -105,25 +109,28 @@ public class Network : MonoBehaviour
     }
 
     /// <summary>
-    /// Called from both the main thread and the receive thread. It reconnects if needed; failures
-    /// are only logged.
+    /// Called from both the main thread and the receive thread, which take turns on the socket. It
+    /// reconnects if needed; failures are only logged.
     /// </summary>
     public void SendData(string message)
     {
-        try
+        lock (clientLock)
         {
-            if (!client.Connected)
+            try
             {
-                client = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                client.Connect(remoteEP);
+                if (!client.Connected)
+                {
+                    client = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                    client.Connect(remoteEP);
+                }
+                byte[] sentBytes = System.Text.Encoding.UTF8.GetBytes(message);
+                client.Send(sentBytes);
             }
-            byte[] sentBytes = System.Text.Encoding.UTF8.GetBytes(message);
-            client.Send(sentBytes);
-        }
-        catch (Exception e)
-        {
-            client.Close();
-            print(e.ToString());
+            catch (Exception e)
+            {
+                client.Close();
+                print(e.ToString());
+            }
         }
     }
 
