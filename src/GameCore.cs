@@ -42,7 +42,7 @@ public class GameCore : MonoBehaviour
     /// </summary>
     public bool waitForAck;
     public int ackStatus = -1;
-    private GameObject lastPeace;
+    private GameObject lastPiece;
     private Place lastPlace;
     void Start()
     {
@@ -88,7 +88,7 @@ public class GameCore : MonoBehaviour
                 if (ackStatus == 0)
                 {
 
-                    Destroy(lastPeace);
+                    Destroy(lastPiece);
                     lastPlace.value = 0;
                     setTurn(turn == 2 ? 1 : 2);
                     waitForAck = false;
@@ -139,11 +139,11 @@ public class GameCore : MonoBehaviour
     {
         if (player == 1 && turn == 1)
         {
-            lastPeace = Instantiate(X_obj, place.transform.position, place.transform.rotation);
+            lastPiece = Instantiate(X_obj, place.transform.position, place.transform.rotation);
         }
         else if (player == 2 && turn == 2)
         {
-            lastPeace = Instantiate(O_obj, place.transform.position, place.transform.rotation);
+            lastPiece = Instantiate(O_obj, place.transform.position, place.transform.rotation);
         }
         else
         {
