@@ -59,8 +59,8 @@ public class Network : MonoBehaviour
                         client.Connect(remoteEP);
                         // On each connect it announces the role (H for host, C for client) with the
                         // peer's IP and port.
-                        string str = config.playerId == 1 ? "H" : "C";
-                        SendData(string.Format("{0},{1},{2}", str, config.IP, config.port));
+                        string role = config.playerId == 1 ? "H" : "C";
+                        SendData(string.Format("{0},{1},{2}", role, config.IP, config.port));
                     }
                 }
 
